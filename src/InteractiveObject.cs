@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class InteractiveObject : MonoBehaviour
+{
+    public float radius = 3f;
+    public Transform player;
+    public Transform interactItem;
+    bool hasInteract = false;
+    
+    void Update()
+    {
+        // The interaction fires only once per object and is never reset.
+        if(Vector3.Distance(player.position, interactItem.position) <= radius && !hasInteract){
+            hasInteract = true;
+            Interact();
+        }
+        
+    }
+
+    /// <summary>
+    /// Subclasses override this and call base to keep the log.
+    /// </summary>
+    public virtual void Interact(){
+        Debug.Log("Item Active");
+    }
+
+    private void OnDrawGizmosSelected() {
+        Gizmos.color = Color.yellow;
+        Gizmos.DrawWireSphere(interactItem.position, radius);
+    }
+}

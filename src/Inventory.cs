@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class Inventory : MonoBehaviour
+{
+    #region singonton
+    /// <summary>
+    /// instance holds whichever Inventory ran Awake last.
+    /// </summary>
+    public static Inventory instance;
+    public int space = 2;
+    public List<Item> items = new List<Item>();
+
+    public void Awake(){
+        instance = this;
+    }
+
+    #endregion
+
+    public void Add(Item item){
+
+        // Items with showInventory false are dropped without notice, and a full inventory rejects
+        // new items the same way.
+        if(item.showInventory){
+            if(items.Count >= space){
+            return;
+        }
+
+        items.Add(item);
+
+        if(onItemChangedCallback != null){
+            onItemChangedCallback.Invoke();
+        }
+        }
+        
+    }
+    
+    public void Remove(Item item){
+        // Removing an item that is not in the list still raises the change callback.
+        items.Remove(item);
+
+        if(onItemChangedCallback != null){
+            onItemChangedCallback.Invoke();
+        }
+    }
+
+    public delegate void OnItemChanged();
+    public OnItemChanged onItemChangedCallback;
+
+}
