@@ -15,18 +15,20 @@ public class Item : ScriptableObject
     
 
     /// <summary>
-    /// The AUG and Ak12 branches do nothing yet.
+    /// Brings out the weapon of this name on the player and puts the other away.
     /// </summary>
     public void Use()
     {
-        
+        PlayerController player = GameObject.FindWithTag("Player").GetComponent<PlayerController>();
         if(name == "AUG")
         {
-            
+            player.aug.SetActive(true);
+            player.ak12.SetActive(false);
         }
         if(name == "Ak12")
         {
-            
+            player.aug.SetActive(false);
+            player.ak12.SetActive(true);
         }
     }
 
