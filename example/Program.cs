@@ -171,12 +171,11 @@ public static class Program
         Add<SetProfile>(Make("SetProfile"), ("Name_InputField", Add<TMP_InputField>(Make("Name"))));
         Add<SettingMenu>(Make("SettingMenu"), ("Screen_value", Add<TMP_Dropdown>(Make("Screen"))), ("isFullScreen_toggle", Add<Toggle>(Make("FullScreen"))));
         Add<MusicMenuControl>(Make("MusicMenuControl"), ("audioMixer", new AudioMixer { name = "MainMixer" }));
-        LoadWindow windows = Add<LoadWindow>(Make("LoadWindow"));
         GameObject menu = Make("Menu"), lobby = Make("Lobby", active: false), settings = Make("Settings", active: false);
         GameObject table = Make("PlayerTable", lobby);
         Add<PlayerTable>(table, ("entryContrainer", table.transform));
         Add<TextMeshProUGUI>(Make("PlayerName_text", Make("PlayerTemplate", table)));
-        typeof(LoadWindow).GetField("Windows", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(windows, new List<GameObject> { menu, lobby, settings });
+        Add<LoadWindow>(Make("LoadWindow"), ("Windows", new List<GameObject> { menu, lobby, settings }));
     }
 
     static void Map()
@@ -184,16 +183,16 @@ public static class Program
         Add<NetworkUIManager>(Make("NetworkUIManager"));
         Add<CinemachineVirtualCamera>(Make("Camera", tag: "CamTarget"));
 
-        GameObject Pickup(string name, string tag, Vector3 pos)
+        GameObject Pickup(string name, string tag)
         {
-            GameObject g = Make(name, pos: pos, tag: tag);
+            GameObject g = Make(name, tag: tag);
             Add<NetworkObject>(g);
             Add<Collider>(g);
             return g;
         }
-        GameObject ammo = Engine.Prefab(Pickup("AmmoBox", "Item", Vector3.zero));
-        GameObject heal = Engine.Prefab(Pickup("Medkit", "Item_heal", Vector3.zero));
-        GameObject armor = Engine.Prefab(Pickup("ArmorVest", "Item_armor", Vector3.zero));
+        GameObject ammo = Engine.Prefab(Pickup("AmmoBox", "Item"));
+        GameObject heal = Engine.Prefab(Pickup("Medkit", "Item_heal"));
+        GameObject armor = Engine.Prefab(Pickup("ArmorVest", "Item_armor"));
         GameObject bullet = Engine.Prefab(Make("Bullet"));
         Add<Rigidbody>(bullet);
         Add<NetworkObject>(bullet);
