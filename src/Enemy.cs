@@ -56,12 +56,19 @@ public class Enemy : NetworkBehaviour
     }
     public void TakeDamage(float damageAmount)
     {
+        // Destroy waits for the end of the frame, so a dead enemy can still be hit.
+        if (health <= 0f) return;
         health -= damageAmount;
         if (health <= 0f)
         {
             Destroy(gameObject);
             DropItemServerRpc();
         }
+    }
+
+    private void OnDestroy()
+    {
+        DebugLogConsole.RemoveCommand(SpawnArmor);
     }
 
     private void SpawnArmor()

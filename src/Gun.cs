@@ -30,6 +30,8 @@ public class Gun : NetworkBehaviour
    }
    void Update()
    {
+      // Only the owner's gun reads this client's input.
+      if (!IsOwner) return;
       // The label is refreshed every frame, even while reloading.
       textAmmo.text = numBullet.ToString() + " / " + MagazineBullet.ToString();
       // While a reload coroutine is pending, both firing and another reload are ignored.

@@ -9,10 +9,13 @@ public class InteractiveObject : MonoBehaviour
     
     void Update()
     {
-        // The interaction fires only once per object and is never reset.
+        // The interaction fires once each time the player comes within radius.
         if(Vector3.Distance(player.position, interactItem.position) <= radius && !hasInteract){
             hasInteract = true;
             Interact();
+        }
+        else if(Vector3.Distance(player.position, interactItem.position) > radius){
+            hasInteract = false;
         }
         
     }

@@ -17,13 +17,13 @@ public class Inventory : MonoBehaviour
 
     #endregion
 
-    public void Add(Item item){
+    public bool Add(Item item){
 
-        // Items with showInventory false are dropped without notice, and a full inventory rejects
-        // new items the same way.
+        // Items with showInventory false are not listed but count as taken, and a full inventory
+        // rejects new items and returns false.
         if(item.showInventory){
             if(items.Count >= space){
-            return;
+            return false;
         }
 
         items.Add(item);
@@ -32,7 +32,7 @@ public class Inventory : MonoBehaviour
             onItemChangedCallback.Invoke();
         }
         }
-        
+        return true;
     }
     
     public void Remove(Item item){

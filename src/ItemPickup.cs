@@ -11,9 +11,10 @@ public class ItemPickup : InteractiveObject
     }
 
     void pickUp(){
-        // The pickup is destroyed even when the inventory rejects the item.
-        Inventory.instance.Add(item);
-        Destroy(gameObject);
+        // The pickup stays when a full inventory rejects the item.
+        if(Inventory.instance.Add(item)){
+            Destroy(gameObject);
+        }
     }
 
 }

@@ -27,8 +27,8 @@ public class Keep : NetworkBehaviour
 
    void OnTriggerEnter(Collider other)
     {
-        // Pickups change static counters, so any Keep that touches an item gives the bonus to the
-        // shared ammo, health or armor.
+        // Pickups change this client's static counters, so only the owner's Keep takes them.
+        if (!IsOwner) return;
         if (other.tag == "Item")
         {
             Gun.MagazineBullet +=  10;

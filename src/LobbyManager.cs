@@ -19,7 +19,8 @@ public class LobbyManager : Singleton<LobbyManager>
 {
     /// <summary>
     /// Hostlobby is set only on the client that created the lobby. Joinedlobby is set on host and
-    /// joiners alike, and goes back to null once the start signal is seen.
+    /// joiners alike, and goes back to null once the start signal is seen. Both go back to null
+    /// when the lobby is left or deleted.
     /// </summary>
     Lobby Hostlobby;
     Lobby Joinedlobby;
@@ -98,7 +99,8 @@ public class LobbyManager : Singleton<LobbyManager>
 
     /// <summary>
     /// This runs every frame, and the timer limits requests to one per 1.1 seconds. The timer is
-    /// reset before the await, so a slow reply does not start a second request.
+    /// reset before the await, so a reply slower than that overlaps the next request; a reply that
+    /// lands after the lobby was cleared is dropped.
     /// </summary>
     private async void HandleLobbyPollForUpdate()
     {
@@ -111,7 +113,9 @@ public class LobbyManager : Singleton<LobbyManager>
                 lobbyUpdateTimer = lobbyUpdateTimerMax;
                 // The whole lobby is replaced by the fresh snapshot, which also refreshes the
                 // Players list read by playerListInLobby and KickPlayer.
-                Joinedlobby = await LobbyService.Instance.GetLobbyAsync(Joinedlobby.Id);
+                Lobby lobby = await LobbyService.Instance.GetLobbyAsync(Joinedlobby.Id);
+                if (Joinedlobby == null) return;
+                Joinedlobby = lobby;
 
                 //When join player start the game
                 if(Joinedlobby.Data[KEY_START_GAME].Value != "0")
@@ -269,6 +273,7 @@ public class LobbyManager : Singleton<LobbyManager>
         try
         {
             await LobbyService.Instance.RemovePlayerAsync(Joinedlobby.Id, AuthenticationService.Instance.PlayerId);
+            Hostlobby = Joinedlobby = null;
         }
         catch(LobbyServiceException e)
         {
@@ -296,6 +301,7 @@ public class LobbyManager : Singleton<LobbyManager>
         try
         {
             await LobbyService.Instance.DeleteLobbyAsync(Joinedlobby.Id);
+            Hostlobby = Joinedlobby = null;
         }
         catch (LobbyServiceException e)
         {
@@ -328,8 +334,9 @@ public class LobbyManager : Singleton<LobbyManager>
             catch (LobbyServiceException e)
             {
                 Debug.Log(e);
+                // Joiners could not follow without the code, so the host stays in the lobby.
+                return;
             }
-            // The scene loads even if the lobby update threw, because the catch only logs.
             SceneManager.LoadScene(scene_SpwanMapIndex, LoadSceneMode.Single);
         }
     }

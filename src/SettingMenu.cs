@@ -90,7 +90,6 @@ public class SettingMenu : MonoBehaviour
     /// </summary>
     public void setFullScreen()
     {
-        Resolution currentResolution = Screen.currentResolution;
-        Screen.SetResolution(currentResolution.width, currentResolution.height, isFullScreen_toggle.isOn);
+        Screen.SetResolution(Screen.width, Screen.height, isFullScreen_toggle.isOn);
     }
 }

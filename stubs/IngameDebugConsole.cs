@@ -1,5 +1,6 @@
 // Stand-in for the in-game debug console (IngameDebugConsole): typed commands by name, their
-// arguments converted to the parameter types. A later command of the same name replaces the earlier.
+// arguments converted to the parameter types. A later command of the same name replaces the earlier;
+// RemoveCommand drops the commands bound to that method.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,6 +17,10 @@ namespace IngameDebugConsole
         public static void AddCommand(string command, string description, Action method) => commands[command] = method;
         public static void AddCommand<T1>(string command, string description, Action<T1> method) => commands[command] = method;
         public static void AddCommand<FuncResult>(string command, string description, Func<FuncResult> method) => commands[command] = method;
+        public static void RemoveCommand(Action method)
+        {
+            foreach (string command in commands.Where(c => c.Value.Equals(method)).Select(c => c.Key).ToList()) commands.Remove(command);
+        }
 
         public static void ExecuteCommand(string command)
         {

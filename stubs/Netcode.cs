@@ -49,11 +49,13 @@ namespace Unity.Netcode
 
     public class NetworkObject : MonoBehaviour
     {
-        public bool IsSpawned { get; private set; }
+        // Set to itself on Spawn, so a copy made by Instantiate starts unspawned, as in Unity.
+        NetworkObject spawnedAs;
+        public bool IsSpawned => spawnedAs == this;
 
         public void Spawn()
         {
-            IsSpawned = true;
+            spawnedAs = this;
             foreach (NetworkBehaviour b in GetComponents<NetworkBehaviour>()) b.OnNetworkSpawn();
         }
     }

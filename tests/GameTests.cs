@@ -44,6 +44,8 @@ public class GameTests
     static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
     static List<Lobby> Lobbies() => LobbyService.Instance.QueryLobbiesAsync().GetAwaiter().GetResult().Results;
     static IEnumerable<string> Names(Lobby lobby) => lobby.Players.Select(p => p.Data["PlayerName"].Value);
+    /// <summary>Another player's object on this machine: a copy of the player, not spawned and so not owned here.</summary>
+    static GameObject OtherPlayer() => UnityEngine.Object.Instantiate(GameObject.Find("Player"));
 
     /// <summary>Runs a second example process on the same services file: the other player's machine.</summary>
     static string Other(params string[] lines)
@@ -104,12 +106,13 @@ public class GameTests
         Assert.Equal(2, Lobbies().Single().Players.Count);
         Type("wait 1.2", "KickPlayer 1");
         Assert.Single(Lobbies().Single().Players);
-        Type("DeleteLobby");
+        Type("DeleteLobby", "wait 1.2");
         Assert.Empty(Lobbies());
+        Assert.DoesNotContain("Lobby not found", printed.ToString());
     }
 
     [Fact]
-    public void JoinerLobbyCommands()
+    public async Task JoinerLobbyCommands()
     {
         string code = Other("set Name Ann", "click SetProfile.SetProfileName", "CreateLobby");
         Program.Boot(1);
@@ -118,6 +121,9 @@ public class GameTests
         Assert.Contains(" Bob\n", printed.ToString());
         Type("LeaveLobby");
         Assert.Equal(new[] { "Ann" }, Names(Lobbies().Single()));
+        await LobbyService.Instance.UpdateLobbyAsync(Lobbies().Single().Id, new UpdateLobbyOptions { Data = new() { ["StartGame"] = new DataObject(DataObject.VisibilityOptions.Member, "GONE") } });
+        Type("wait 1.2");
+        Assert.DoesNotContain("GONE", printed.ToString());
     }
 
     [Fact]
@@ -236,6 +242,7 @@ public class GameTests
     public void GunShootsRunsDryAndReloads()
     {
         Program.Boot(2);
+        OtherPlayer();
         Type("key Mouse0", "wait 0.02");
         Assert.Equal("34 / 50", Find<TextMeshProUGUI>("AmmoText").text);
         Assert.NotNull(GameObject.Find("Bullet(Clone)"));
@@ -264,11 +271,11 @@ public class GameTests
         Assert.Equal(new float[] { 0, 29, 30, 59, 60, 79 }, enemy.itemToSpawn.SelectMany(l => new[] { l.minSpawnProb, l.maxSpawnProb }));
         enemy.itemToSpawn[0].maxSpawnProb = enemy.itemToSpawn[1].maxSpawnProb = -1;
         (enemy.itemToSpawn[2].minSpawnProb, enemy.itemToSpawn[2].maxSpawnProb) = (0, 99);
-        Type("click Enemy.TakeDamage 2");
+        Type("SpawnArmor", "click Enemy.TakeDamage 2");
         Assert.NotNull(GameObject.Find("Enemy"));
-        Type("click Enemy.TakeDamage 1", "SpawnArmor");
+        Type("click Enemy.TakeDamage 1");
         Assert.Null(GameObject.Find("Enemy"));
-        Assert.Equal(new[] { (new Vector3(0, 1, -6), true), (Vector3.zero, false) },
+        Assert.Equal(new[] { (Vector3.zero, false), (new Vector3(0, 1, -6), true) },
             UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.gameObject.name == "ArmorVest(Clone)").Skip(1).Select(t => (t.position, t.GetComponent<NetworkObject>().IsSpawned)));
     }
 
@@ -289,6 +296,9 @@ public class GameTests
     {
         Program.Boot(2);
         HealthBar.Hp = 50;
+        OtherPlayer().transform.position = GameObject.Find("AmmoBox(Clone)").transform.position;
+        Type("wait 0.02");
+        Assert.Equal(50, Gun.MagazineBullet);
         Type("key T", "hold W 1.5");
         Assert.True(Find<NetworkObject>("testspawn(Clone)").IsSpawned);
         Assert.Equal((60, 70f, 20f), (Gun.MagazineBullet, HealthBar.Hp, ArmorBar.Armor));
@@ -313,17 +323,27 @@ public class GameTests
         Assert.False(slots[1].Icon.enabled || slots[1].removeButton.interactable);
     }
 
-    [Theory]
-    [InlineData(1, "", "AUG")]
-    [InlineData(2, "AUG", "Ak12")]
-    public void AFullInventoryOrAHiddenItemIsNotAddedButThePickupGoes(int space, string hidden, string kept)
+    [Fact]
+    public void AFullInventoryLeavesThePickupUntilASlotIsFree()
     {
         Program.Boot(2);
-        Inventory.instance.space = space;
-        if (hidden != "") Find<ItemPickup>(hidden).item.showInventory = false;
+        Inventory.instance.space = 1;
         Type("hold S 1.5");
-        Assert.Equal(new[] { kept }, Inventory.instance.items.Select(i => i.name));
-        Assert.Null(GameObject.Find("AUG") ?? GameObject.Find("Ak12"));
+        Assert.Equal(new[] { "AUG" }, Inventory.instance.items.Select(i => i.name));
+        Assert.NotNull(GameObject.Find("Ak12"));
+        Type("click InventorySlot.RemoveI", "hold W 1", "hold S 1");
+        Assert.Equal(new[] { "Ak12" }, Inventory.instance.items.Select(i => i.name));
+        Assert.Null(GameObject.Find("Ak12"));
+    }
+
+    [Fact]
+    public void AHiddenItemIsNotListedButThePickupGoes()
+    {
+        Program.Boot(2);
+        Find<ItemPickup>("AUG").item.showInventory = false;
+        Type("hold S 1.5");
+        Assert.Equal(new[] { "Ak12" }, Inventory.instance.items.Select(i => i.name));
+        Assert.Null(GameObject.Find("AUG"));
     }
 
     [Fact]
