@@ -10,11 +10,12 @@ public class InteractiveObject : MonoBehaviour
     void Update()
     {
         // The interaction fires once each time the player comes within radius.
-        if(Vector3.Distance(player.position, interactItem.position) <= radius && !hasInteract){
+        float distance = Vector3.Distance(player.position, interactItem.position);
+        if(distance <= radius && !hasInteract){
             hasInteract = true;
             Interact();
         }
-        else if(Vector3.Distance(player.position, interactItem.position) > radius){
+        else if(distance > radius){
             hasInteract = false;
         }
         
