@@ -35,7 +35,7 @@ public class Gun : NetworkBehaviour
       // The label is refreshed every frame, even while reloading.
       textAmmo.text = numBullet.ToString() + " / " + MagazineBullet.ToString();
       // While a reload coroutine is pending, both firing and another reload are ignored.
-      if(isReloading == true){
+      if(isReloading){
          return;
       }
       
@@ -45,7 +45,7 @@ public class Gun : NetworkBehaviour
             // empty sound plays.
             if(numBullet >= 1){
                numBullet -= 1;
-               Shoot2();
+               ShootLocally();
             }else{
                audioSource.PlayOneShot(OutofammoSound);
             }
@@ -65,7 +65,7 @@ public class Gun : NetworkBehaviour
          audioSource.PlayOneShot(ShootSound);
       }
    
-   private void Shoot2()
+   private void ShootLocally()
    {
       // The bullet is created only locally and never spawned on the network.
       GameObject bullet = Instantiate(bulletPrefab, bulletSpawnPoin.position, bulletSpawnPoin.rotation);
@@ -84,7 +84,7 @@ public class Gun : NetworkBehaviour
       audioSource.PlayOneShot(ReloadbulletSound);
       // A reload needs reserve ammo and a magazine below 35; the ammo moves only after reloadTime
       // has passed.
-      if(MagazineBullet >= 1 && numBullet < 35){
+      if(MagazineBullet >= 1 && numBullet < Maxnumbullet){
          isReloading = true;
          Debug.Log("Reloading...");
          yield return new WaitForSeconds(reloadTime);
