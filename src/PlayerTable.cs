@@ -30,7 +30,7 @@ public class PlayerTable : MonoBehaviour
         foreach(Player player in playerListInLobby)
         {
             // "PlayerName" must match KEY_PLAYER_NAME in LobbyManager.
-            CreatePlayerTableEntey(player.Data["PlayerName"].Value, entryContrainer, transformsList);
+            CreatePlayerTableEntry(player.Data["PlayerName"].Value, entryContrainer, transformsList);
         }
     }
 
@@ -39,13 +39,13 @@ public class PlayerTable : MonoBehaviour
 
     }
 
-    private void CreatePlayerTableEntey(string PlayerName, Transform contrainer,List<Transform> transformsList)
+    private void CreatePlayerTableEntry(string PlayerName, Transform container,List<Transform> transformsList)
     {
-        float tempornary = 50;
-        Transform entryTransform = Instantiate(entryTemplate, contrainer);
+        float rowSpacing = 50;
+        Transform entryTransform = Instantiate(entryTemplate, container);
         RectTransform entryRectTransform = entryTransform.GetComponent<RectTransform>();
         // Row n sits at y = -50*n, so the first row is at 0 and the third at -100.
-        entryRectTransform.anchoredPosition = new Vector2(0, -tempornary * transformsList.Count);
+        entryRectTransform.anchoredPosition = new Vector2(0, -rowSpacing * transformsList.Count);
         entryTransform.gameObject.SetActive(true);
 
         TextMeshProUGUI text_Name = entryTransform.Find("PlayerName_text").GetComponent<TextMeshProUGUI>();
