@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class Move : MonoBehaviour
 {
-    Vector3 dekdee = new Vector3(0.1f,0,0);
+    Vector3 stepPerFrame = new Vector3(0.1f,0,0);
     // Start is called before the first frame update
     void Start()
     {
@@ -17,7 +17,7 @@ public class Move : MonoBehaviour
         }else{
             // The object moves 0.1 units along x every frame unless W is held, so its speed
             // depends on frame rate.
-            this.gameObject.transform.position += dekdee; 
+            this.gameObject.transform.position += stepPerFrame; 
             Debug.Log("Run");
         }
         
