@@ -12,7 +12,7 @@ public class SettingMenu : MonoBehaviour
     [SerializeField]
     private TMP_Dropdown Screen_value;
 
-    private TMP_Dropdown.OptionData defultDataScreen;
+    private TMP_Dropdown.OptionData defaultDataScreen;
     private TMP_Dropdown.OptionData Resolution_2K = new TMP_Dropdown.OptionData("2560x1440");
     private TMP_Dropdown.OptionData Resolution_fullHD = new TMP_Dropdown.OptionData("1920x1080");
     private TMP_Dropdown.OptionData Resolution_HD = new TMP_Dropdown.OptionData("1280x768");
@@ -31,11 +31,11 @@ public class SettingMenu : MonoBehaviour
         currentScreenText = "<" + currentResolution.width.ToString() + "x" +
             currentResolution.height.ToString() + ">";
 
-        defultDataScreen = new TMP_Dropdown.OptionData(currentScreenText);
+        defaultDataScreen = new TMP_Dropdown.OptionData(currentScreenText);
 
         // This order must match the case indices in setScreen.
         Screen_value.AddOptions(new List<TMP_Dropdown.OptionData>
-        {defultDataScreen,Resolution_2K,Resolution_fullHD,Resolution_HD});
+        {defaultDataScreen,Resolution_2K,Resolution_fullHD,Resolution_HD});
     }
 
     public void setScreen()
@@ -77,11 +77,11 @@ public class SettingMenu : MonoBehaviour
 
         // Rebuilds the list so entry 0 shows the chosen preset, for example "<1920x1080>". The
         // other entries keep their indices.
-        defultDataScreen = new TMP_Dropdown.OptionData(currentScreenText);
+        defaultDataScreen = new TMP_Dropdown.OptionData(currentScreenText);
 
         Screen_value.ClearOptions();
         Screen_value.AddOptions(new List<TMP_Dropdown.OptionData>
-        {defultDataScreen,Resolution_2K,Resolution_fullHD,Resolution_HD});
+        {defaultDataScreen,Resolution_2K,Resolution_fullHD,Resolution_HD});
 
     }
 
