@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class Inventory : MonoBehaviour
 {
-    #region singonton
+    #region singleton
     /// <summary>
     /// instance holds whichever Inventory ran Awake last.
     /// </summary>
