@@ -14,10 +14,10 @@ public class Singleton<T> : MonoBehaviour where T : Component
         {
             if(_instance == null)
             {
-                var _object = new GameObject();
-                _object.hideFlags = HideFlags.HideAndDontSave;
-                _object.name = typeof(T).Name;
-                _instance = _object.AddComponent<T>();
+                var singletonObject = new GameObject();
+                singletonObject.hideFlags = HideFlags.HideAndDontSave;
+                singletonObject.name = typeof(T).Name;
+                _instance = singletonObject.AddComponent<T>();
             }
             return _instance;
         }
