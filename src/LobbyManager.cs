@@ -39,7 +39,7 @@ public class LobbyManager : Singleton<LobbyManager>
     /// <summary>
     /// Build index of the map scene that StartGame loads.
     /// </summary>
-    int scene_SpwanMapIndex = 2;
+    int mapSceneIndex = 2;
 
 
     private async void Start()
@@ -58,7 +58,7 @@ public class LobbyManager : Singleton<LobbyManager>
         // Integer Random.Range excludes its max, so names run from PlayerDemo1 to PlayerDemo20.
         playerName = "PlayerDemo" + UnityEngine.Random.Range(1, 21);
         Debug.Log("This is player name: " + playerName);
-        //defualt start mode is client
+        //default start mode is client
         PlayerStatus.startPlayermode = PlayerStatus.StartMode.client;
 
         IngameDebugConsole.DebugLogConsole.AddCommand("CreateLobby", "To create lobby", CreateLobby);
@@ -217,14 +217,13 @@ public class LobbyManager : Singleton<LobbyManager>
     /// </summary>
     private Player GetPlayer()
     {
-        Player player = new Player
+        return new Player
         {
             Data = new Dictionary<string, PlayerDataObject>
             {
                 { KEY_PLAYER_NAME, new PlayerDataObject(PlayerDataObject.VisibilityOptions.Member,playerName)}
             }
         };
-        return player;
     }
 
     private void PrintPlayer()
@@ -322,7 +321,7 @@ public class LobbyManager : Singleton<LobbyManager>
                 Debug.Log("StartGame");
                 string relayCode = await RelayNetwork.Instance.createRelay();
 
-                Lobby lobby = await LobbyService.Instance.UpdateLobbyAsync(Joinedlobby.Id, new UpdateLobbyOptions
+                await LobbyService.Instance.UpdateLobbyAsync(Joinedlobby.Id, new UpdateLobbyOptions
                 {
                     Data = new Dictionary<string, DataObject>
                 {
@@ -337,7 +336,7 @@ public class LobbyManager : Singleton<LobbyManager>
                 // Joiners could not follow without the code, so the host stays in the lobby.
                 return;
             }
-            SceneManager.LoadScene(scene_SpwanMapIndex, LoadSceneMode.Single);
+            SceneManager.LoadScene(mapSceneIndex, LoadSceneMode.Single);
         }
     }
 
