@@ -45,7 +45,7 @@ public class Enemy : NetworkBehaviour
             {
                 Vector3 spawnPosition = transform.position;
                 // The item is raised one unit above the enemy's position.
-                GameObject itemObject = Instantiate(itemToSpawn[i].item, spawnPosition + new Vector3(0, 1, 0), Quaternion.identity);
+                GameObject itemObject = Instantiate(itemToSpawn[i].item, spawnPosition + Vector3.up, Quaternion.identity);
                 NetworkObject networkObject = itemObject.GetComponent<NetworkObject>();
                 // Spawning the NetworkObject is what makes the dropped item appear on clients as
                 // well as the server.
@@ -75,6 +75,6 @@ public class Enemy : NetworkBehaviour
     {
         // This needs at least three loot entries, and the item is placed at the world origin
         // without a network spawn.
-        Instantiate(itemToSpawn[2].item, new Vector3(0, 0, 0), Quaternion.identity);
+        Instantiate(itemToSpawn[2].item, Vector3.zero, Quaternion.identity);
     }
 }

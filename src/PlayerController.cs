@@ -11,7 +11,7 @@ public class PlayerController : NetworkBehaviour
     public override void OnNetworkSpawn()
     {
         // Every player is reset to the origin when it spawns on the network.
-        this.gameObject.transform.position = new Vector3(0,0,0);
+        this.gameObject.transform.position = Vector3.zero;
         animator = this.GetComponent<Animator>();
     }
     

@@ -6,7 +6,7 @@ public class PlayerControllerTest : MonoBehaviour
     
     void Update()
     {
-        Vector3 input = new Vector3(0, 0, 0);
+        Vector3 input = Vector3.zero;
         
         // S overrides W and D overrides A when both are held; diagonals are not normalized and so
         // run faster.
